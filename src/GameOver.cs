@@ -94,8 +94,8 @@ public class GameOver : MonoBehaviour {
 		loading.SetActive(true);
 		
 		if(PlayerPrefs.GetInt("Purchasing") == 1){
-			// This path loads the scene "Level" plus the number, while the ad path loads "Main".
-			SceneManager.LoadScene ("Level" + PlayerPrefs.GetInt ("Level"));
+			// Reloads "Main" at once, with no wait or ad.
+			SceneManager.LoadScene ("Main");
 		}
 		else {
 			StartCoroutine(waitforRestart());
@@ -111,7 +111,7 @@ public class GameOver : MonoBehaviour {
 			PlayAudioOneShot (click);
 			// Incremented before loading, so the next scene reads the new level.
 			PlayerPrefs.SetInt ("Level", PlayerPrefs.GetInt ("Level") + 1);
-			SceneManager.LoadScene ("Level" + PlayerPrefs.GetInt ("Level"));
+			SceneManager.LoadScene ("Main");
 		}
 		else {
 			StartCoroutine(waitforNext());
