@@ -87,6 +87,9 @@ public class VehicleSelectionJobs : Play {
 		Assert.DoesNotContain ("Toast", Printed ());
 		Assert.Contains ("Unlock Dialog", Shown (Press ("LeftFun", "BuyFun")));
 		Assert.DoesNotContain ("Unlock Dialog", Shown (Press ("UnlockNoBtn")));
+		Assert.DoesNotContain ("Unlock Dialog", Shown (Press ("BuyFun", "buslockfun")));
+		Find ("Vehicle Panel").GetComponent<CarChange> ().insuficientCash.SetActive (true);
+		Assert.DoesNotContain ("Not Enough Cash Dialog", Shown (Press ("CashOKBtnFun")));
 		Press ("BuyFun", "UnlockYesFun");
 		Assert.Equal (50, PlayerPrefs.GetInt ("TotalEarning"));
 		Assert.Equal (1, PlayerPrefs.GetInt ("Vehicle2"));
@@ -203,13 +206,13 @@ public class LevelJobs : Play {
 	[Fact]
 	public void StartsTheChosenCarAtTheLevelsSpawnPoint () {
 		PlayerPrefs.SetInt ("Vehicle2", 1);
-		PlayerPrefs.SetInt ("UnlockedLevel", 11);
+		PlayerPrefs.SetInt ("UnlockedLevel", 21);
 		Press ("LeftFun");
-		var shown = Shown (ToLevel (11));
-		Assert.Equal (Find ("Spawn 11").transform.position, Find ("Car 2(Clone)").transform.position);
+		var shown = Shown (ToLevel (21));
+		Assert.Equal (Find ("Spawn 21").transform.position, Find ("Car 2(Clone)").transform.position);
 		Assert.Single (shown, name => name.StartsWith ("Ending Point"));
 		var police = Host.active.Where (o => o.name == "Police Car(Clone)").ToList ();
-		Assert.Equal (2, police.Count);
+		Assert.Equal (3, police.Count);
 		foreach (var car in police)
 			Assert.Equal (Find ("Waypoints").transform.GetChild (car.GetComponent<RCC_AICarController> ().currentWaypoint).position, car.transform.position);
 		Assert.DoesNotContain ("Help", shown);
@@ -376,7 +379,7 @@ public class CameraJobs : Play {
 		var camera = Find ("Camera");
 		var car = Find ("Car 1(Clone)").transform;
 		var road = car.position;
-		car.position = camera.transform.position;
+		car.position = camera.transform.position + new Vector3 (0, 0, 0.5f);
 		Press ("wait 1");
 		Assert.InRange (camera.GetComponent<RCC_Camera> ().distance, 7.8f, 8f);
 		car.position = road;
