@@ -20,6 +20,7 @@ public class CameraClippnig : MonoBehaviour {
 		// Read in Start, after Awake has found the camera, so the starting distance becomes the
 		// limit the camera eases back to.
 		defaultDistance = cam.distance;
+		newDistance = defaultDistance;
 		
 	}
 

@@ -118,13 +118,13 @@ public class CarChange : MonoBehaviour {
 	}
 
 	void showDialogs () {
-		// Only indices 1 to 3 can open the unlock dialog, and cash must be strictly above the
-		// price. Anything else shows the toast.
-		if (activeObjectIdx == 1 && PlayerPrefs.GetInt ("TotalEarning")> vehiclePrice [1] && PlayerPrefs.GetInt ("Vehicle2")==0) {
+		// Only indices 1 to 3 can open the unlock dialog, and cash must be at least the price.
+		// Anything else shows the toast.
+		if (activeObjectIdx == 1 && PlayerPrefs.GetInt ("TotalEarning")>= vehiclePrice [1] && PlayerPrefs.GetInt ("Vehicle2")==0) {
 			unlockDialog.SetActive (true);
-		} else if (activeObjectIdx == 2 && PlayerPrefs.GetInt ("TotalEarning")> vehiclePrice [2] && PlayerPrefs.GetInt ("Vehicle3")==0) {
+		} else if (activeObjectIdx == 2 && PlayerPrefs.GetInt ("TotalEarning")>= vehiclePrice [2] && PlayerPrefs.GetInt ("Vehicle3")==0) {
 			unlockDialog.SetActive (true);
-		} else if (activeObjectIdx == 3 && PlayerPrefs.GetInt ("TotalEarning")> vehiclePrice [3] && PlayerPrefs.GetInt ("Vehicle4")==0) {
+		} else if (activeObjectIdx == 3 && PlayerPrefs.GetInt ("TotalEarning")>= vehiclePrice [3] && PlayerPrefs.GetInt ("Vehicle4")==0) {
 			unlockDialog.SetActive (true);
 		}else {
 			AndroidDialogAndToastBinding.instance.toastLong("You Have Not Enough Cash");
@@ -312,6 +312,15 @@ public class CarChange : MonoBehaviour {
 			}
 			PlayerPrefs.SetInt ("UCar3", level);
 			Debug.Log ("Car Upgraded to Level " + PlayerPrefs.GetInt ("UCar3"));
+			break;
+
+		case 3:
+			if (PlayerPrefs.HasKey ("UCar4")) {
+				level = PlayerPrefs.GetInt ("UCar4");
+				level++;
+			}
+			PlayerPrefs.SetInt ("UCar4", level);
+			Debug.Log ("Car Upgraded to Level " + PlayerPrefs.GetInt ("UCar4"));
 			break;
 
 			}

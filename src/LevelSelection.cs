@@ -107,9 +107,9 @@ public class LevelSelection : MonoBehaviour
 
     void unlockLevels(int num)
     {
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < num && i < levelButton.Count; i++)
         {
-            // Child 1 of each button is hidden for levels 1 to num.
+            // Child 1 of each button is hidden for levels 1 to num, as far as there are buttons.
             levelButton[i].transform.GetChild(1).gameObject.SetActive(false);
         }
     }

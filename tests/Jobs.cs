@@ -80,7 +80,7 @@ public class VehicleSelectionJobs : Play {
 	}
 
 	[Fact]
-	public void BuyingUnlocksACarOnlyWithCashAboveItsPrice () {
+	public void BuyingUnlocksACarOnlyWithTheCashForItsPrice () {
 		PlayerPrefs.SetInt ("TotalEarning", 150);
 		Press ("BuyFun");
 		Assert.DoesNotContain ("Unlock Dialog", Shown (screen));
@@ -160,6 +160,13 @@ public class LevelSelectionJobs : Play {
 		Assert.Contains ("Lock 4", shown);
 		Assert.Equal (1, PlayerPrefs.GetInt ("Level"));
 		Assert.Equal (4, QualitySettings.GetQualityLevel ());
+	}
+
+	[Fact]
+	public void OpensAfterTheLastLevelIsDone () {
+		PlayerPrefs.SetInt ("UnlockedLevel", 31);
+		Assert.DoesNotContain ("Lock 30", Shown (Press ("NextBtnFun", "wait 2")));
+		Assert.Equal (1, PlayerPrefs.GetInt ("Level"));
 	}
 
 	[Fact]
