@@ -55,7 +55,7 @@ public class CarChange : MonoBehaviour {
 
 		GetComponent<QualitySettingController>().CheckPrefsAndSetQuality();
 		isLocked = false;
-		totalEarningTxt.text = "$" + PlayerPrefs.GetInt ("TotalEarning") +string.Empty;
+		totalEarningTxt.text = "$" + PlayerPrefs.GetInt ("TotalEarning");
 		// Vehicle 0 is always owned, so the index 0 branch in setLocks never shows the buy button.
 		PlayerPrefs.SetInt ("Vehicle1", 1);
 		setLocks ();
@@ -65,7 +65,7 @@ public class CarChange : MonoBehaviour {
 	void Update () {
 
 		// Read every frame, so any write to TotalEarning appears on the next frame.
-		totalEarningTxt.text = "$"+ PlayerPrefs.GetInt ("TotalEarning")+string.Empty;
+		totalEarningTxt.text = "$"+ PlayerPrefs.GetInt ("TotalEarning");
 
 		if (Input.GetKey (KeyCode.Escape))
 			Application.Quit ();

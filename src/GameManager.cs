@@ -179,7 +179,7 @@ public class GameManager : MonoBehaviour {
 		}
 
 		//texts:
-		hitText.text = string.Empty + Count + " /" + levelInfo [levelPrefs - 1].hits;
+		hitText.text = Count + " /" + levelInfo [levelPrefs - 1].hits;
 	}
 
 	public void LevelComplete () {
