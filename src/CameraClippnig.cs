@@ -72,8 +72,6 @@ public class CameraClippnig : MonoBehaviour {
 		
 		RaycastHit hit;
 
-		Vector3 targetRelativePoint = cam.playerCar.position - transform.position;
-
 		if (Physics.Raycast (ray, out hit, cam.distance)) {
 
 			if (hit.collider.tag != "Body") {

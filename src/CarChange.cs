@@ -276,7 +276,6 @@ public class CarChange : MonoBehaviour {
 	/// adds 1. For example, calls store 0, then 1, then 2.
 	/// </summary>
 	public void Upgrade () {
-		int idx = activeObjectIdx;
 		int level = 0;
 
 		if (PlayerPrefs.GetInt ("TotalEarning") < 10)
@@ -285,7 +284,7 @@ public class CarChange : MonoBehaviour {
 		PlayerPrefs.SetInt ("TotalEarning", PlayerPrefs.GetInt ("TotalEarning") - 10);
 
 
-		switch (idx) {
+		switch (activeObjectIdx) {
 
 		case 0:
 			if (PlayerPrefs.HasKey ("UCar1")) {

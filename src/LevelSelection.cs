@@ -120,7 +120,6 @@ public class LevelSelection : MonoBehaviour
         PlayerPrefs.SetInt("Level", 1);
         for (int i = 0; i < levelButton.Count; i++)
         {
-            int levelNum = i + 1;
             levelButton[i].transform.localScale = new Vector3(1, 1, 1);
         }
     }

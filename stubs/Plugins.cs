@@ -8,7 +8,6 @@ using UnityEngine;
 /// <summary>The kit's follow camera: only the fields that CameraClippnig reads and sets.</summary>
 public class RCC_Camera : MonoBehaviour {
 	public float distance;
-	public Transform playerCar;
 }
 
 /// <summary>The kit's AI driver: only the waypoint that it drives to.</summary>
